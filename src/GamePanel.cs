@@ -654,6 +654,7 @@ public class GamePanel : BasePanel
         else
         {
             buttonTransform[13].gameObject.SetActive(true);
+            gameManager.model.skillbool[13] = true;
         }
 
         string texts = $"<color=blue>你学会了新的技能！</color>";

@@ -1,0 +1,6 @@
+public enum FactoryType
+{
+    UIPanelFactory,
+    UIFactory,
+    GameFactory
+}

@@ -1,0 +1,6 @@
+public class GameSceneState : BaseSceneState
+{
+    public GameSceneState(UIFacade uiFacade) : base(uiFacade, "GameScene", "GamePanel")
+    {
+    }
+}

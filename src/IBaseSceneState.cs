@@ -1,0 +1,5 @@
+public interface IBaseSceneState
+{
+    void EnterScene();
+    void ExitScene();
+}

@@ -1,0 +1,6 @@
+public class ManuSceneState : BaseSceneState
+{
+    public ManuSceneState(UIFacade uiFacade) : base(uiFacade, "ManuScene", "ManuPanel")
+    {
+    }
+}

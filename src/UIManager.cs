@@ -1,0 +1,4 @@
+public class UIManager
+{
+    public UIFacade mUIFacade = new UIFacade();
+}

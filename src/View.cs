@@ -1,0 +1,4 @@
+public class View
+{
+    public GamePanel gamePanel;
+}
