@@ -51,6 +51,11 @@ public class UnityHost
         {
             GamePanel gamePanel = Build(typeof(GamePanel), "GamePanel").GetComponent<GamePanel>();
             gamePanel.baseEnemys = gamePanel.enemys;
+            for (int i = 0; i < gamePanel.buttonTransform.Length; i++)
+            {
+                gamePanel.buttonTransform[i].position = new Vector3(i + 1, 0, 0);
+            }
+            gamePanel.gou[0].position = gamePanel.buttonTransform[0].position;
             return gamePanel.gameObject;
         });
         Resources.Register("Prefabs/UIPanel/ManuPanel", () => Build(typeof(ManuPanel), "ManuPanel"));
@@ -159,16 +164,20 @@ public class UnityHost
     }
 
     /// <summary>
-    /// What the screen shows of an object: shown or hidden, its text, and its sprite or music.
+    /// What the screen shows of an object: shown or hidden, its text, and its sprite, music or the
+    /// skill button it sits on (a check mark).
     /// </summary>
     private static string[] State(GameObject gameObject)
     {
         AudioSource music = gameObject.GetComponent<AudioSource>();
+        Transform button = GameManager.Instance?.view.gamePanel?.buttonTransform
+            .FirstOrDefault(b => b.gameObject != gameObject && b.position.x == gameObject.transform.position.x);
         return new[]
         {
             gameObject.activeSelf ? "shown" : "hidden",
             gameObject.GetComponent<Text>()?.text ?? gameObject.GetComponent<InputField>()?.text ?? "",
-            gameObject.GetComponent<Image>()?.sprite?.name ?? (music == null ? "" : music.isPlaying ? "music on" : "music off")
+            gameObject.GetComponent<Image>()?.sprite?.name ?? (music != null ? (music.isPlaying ? "music on" : "music off")
+                : button != null ? "on " + button.gameObject.name : "")
         };
     }
 
