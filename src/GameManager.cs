@@ -14,7 +14,7 @@ public class GameManager : MonoBehaviour
 
     private static readonly string[] factoryPaths = { "Prefabs/UIPanel/", "Prefabs/UI/", "Prefabs/Game/" };
 
-    protected void Awake()
+    void Awake()
     {
         Instance = this;
         DontDestroyOnLoad(gameObject);

@@ -226,7 +226,7 @@ namespace UnityEngine
 
         public static float Range(float minInclusive, float maxInclusive)
         {
-            return minInclusive + (float)random.NextDouble() * (maxInclusive - minInclusive);
+            return minInclusive + random.Next(16777217) / 16777216f * (maxInclusive - minInclusive);
         }
     }
 
