@@ -202,15 +202,8 @@ public class UnityHost
             }
             if (now[1] != before[1])
             {
-                string text = Regex.Replace(now[1], "<[^>]*>", "");
-                if (now[1].StartsWith(before[1] + "\n"))
-                {
-                    text = Regex.Replace(now[1].Substring(before[1].Length), "<[^>]*>", "");
-                }
-                else
-                {
-                    text = text.Replace('\n', ' ');
-                }
+                bool grows = now[1].StartsWith(before[1] + "\n");
+                string text = Regex.Replace(grows ? now[1].Substring(before[1].Length) : now[1].Replace('\n', ' '), "<[^>]*>", "");
                 foreach (string line in text.Split('\n', StringSplitOptions.RemoveEmptyEntries))
                 {
                     Console.WriteLine(gameObject.name + ": " + line);
