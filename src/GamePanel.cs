@@ -392,6 +392,8 @@ public class GamePanel : BasePanel
         if(enemybattleList.Count <= 0)
         {
             yield return null;
+            ChoseAttack();
+            yield break;
         }
         player.transform.position = new Vector2((player.transform.position.x + enemybattleList[0].transform.position.x)/2,
             (player.transform.position.y + enemybattleList[0].transform.position.y) / 2);
@@ -710,7 +712,7 @@ public class GamePanel : BasePanel
             float hurtpc = 1;
             for (int i = 0; i < player.skill.Length; i++)
             {
-                hurtpc = player.skill[i].OnHurt();
+                hurtpc *= player.skill[i].OnHurt();
             }
 
             bool isCrit = false;
@@ -767,6 +769,10 @@ public class GamePanel : BasePanel
         {
             string texts = $"<color=green>你挂了！</color>";
             AddText(texts);
+            if (isBattle)
+            {
+                battleCoolDown = 0;
+            }
             OnXiuLianButtonDown();
             deadPanel.SetActive(true);
         }

@@ -72,6 +72,12 @@ public class GameTests
         UnityHost.Command("OnXiuLianButtonDown");
         Assert.False(panel.isBattle);
         Assert.Equal("修炼", panel.xiulianButtonText.text);
+        Time.Advance(1);
+        panel.player.skill[0] = new PlayerSkill();
+        panel.isBattle = panel.isPlayerAttack = true;
+        panel.StartCoroutine(panel.PlayerAttack());
+        Time.Advance(0.1f);
+        Assert.False(panel.isPlayerAttack);
     }
 
     [Fact]
