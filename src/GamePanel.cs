@@ -1200,7 +1200,7 @@ public class GamePanel : BasePanel
         {
             gameManager.model.whichMap = 0;
         }
-        mapText.text = mapText.text = "（第" + gameManager.model.whichMap + "层）";
+        mapText.text = "（第" + gameManager.model.whichMap + "层）";
         UpdateMonster();
     }
 
